@@ -75,7 +75,7 @@ namespace COFEE
 		public void TraceFile(FileInfo file, int level, object obj)
 		{
 			paths.Add(file.FullName);
-			string strPath = file.FullName.Replace(((string)obj) + "\\", "");
+			string strPath = file.FullName.Replace(((string)obj) + Path.DirectorySeparatorChar, "");
 			strPath = strPath.ToLower();
 
 			if (VerifyResult.ContainsKey(strPath))
@@ -143,25 +143,25 @@ namespace COFEE
                             if (Regex.IsMatch(strioall, "jpg"))
                             {
                                 // copy jpg file into output folder 
-                                string path_out = OutputFolder + "\\images\\" + strfile2.Replace("\\", "_");
+                                string path_out = OutputFolder + "\\images\\" + strfile2.Replace(Path.DirectorySeparatorChar, '_');
                                 File.Copy(strfile, path_out, true);
 
                                 //write the image files header
                                 writer.WriteStartElement("images");
-                                writer.WriteElementString("image", @"..\images\" + strfile2.Replace("\\", "_"));
+                                writer.WriteElementString("image", @"..\images\" + strfile2.Replace(Path.DirectorySeparatorChar, '_'));
                                 writer.WriteEndElement();
                             }
                             else
                             {
                                 // copy raw file into output folder 
-                                string ffn = OutputFolder + "\\raw\\" + strfile2.Replace("\\", "_");
+                                string ffn = OutputFolder + "\\raw\\" + strfile2.Replace(Path.DirectorySeparatorChar, '_');
                                 //copy src files to dst folder
                                 File.Copy(strfile, ffn, true);
 
                                 // write the raw files header 
                                 writer.WriteStartElement("file");
                                 writer.WriteElementString("name", strfile2);
-                                writer.WriteElementString("location", @"..\raw\" + strfile2.Replace("\\", "_"));
+                                writer.WriteElementString("location", @"..\raw\" + strfile2.Replace(Path.DirectorySeparatorChar, '_'));
                                 writer.WriteEndElement();
                             }
                         }
@@ -510,7 +510,7 @@ namespace COFEE
 
 									string strNewPath = file.FullName;
 									// modify absolute path to relative path;
-									string path1 = strNewPath.Replace(RawInputFolder + "\\", "");
+									string path1 = strNewPath.Replace(RawInputFolder + Path.DirectorySeparatorChar, "");
 									path1 = path1.ToLower();
 
                                     if (path1 == "version.txt")
@@ -839,7 +839,7 @@ namespace COFEE
 				if (bDuplicateRawInputFolder)
 				{
 					// add subfolder under case name
-					DuplicateRawInputFolder += RawInputFolder.Substring(RawInputFolder.LastIndexOf(@"\"));
+					DuplicateRawInputFolder += RawInputFolder.Substring(RawInputFolder.LastIndexOf(Path.DirectorySeparatorChar));
 
 					//avoid assigning the same name
 					if (DuplicateRawInputFolder.ToLower() != RawInputFolder.ToLower())
@@ -918,7 +918,7 @@ namespace COFEE
 					readFile.Close();
 				}
 
-				string machine_name = RawInputFolder.Substring(RawInputFolder.LastIndexOf("\\"));
+				string machine_name = RawInputFolder.Substring(RawInputFolder.LastIndexOf(Path.DirectorySeparatorChar));
 				string time = machine_name.Substring(machine_name.LastIndexOf("-") + 1);
 				machine_name = machine_name.Substring(machine_name.IndexOf("-") + 1);
 				machine_name = machine_name.Substring(0, machine_name.LastIndexOf("-"));

@@ -316,7 +316,7 @@ namespace COFEE
 					w.XmlWriter.WriteStartElement("FILE_ENTITY");
 					// Names are stored relative to the bin folder, e.g. "C:\app\bin\WinXP\x.exe"
 					// becomes "WinXP\x.exe".
-					w.XmlWriter.WriteElementString("name", file.FullName.Replace(w.BasePath + @"\",""));
+					w.XmlWriter.WriteElementString("name", file.FullName.Substring(w.BasePath.Length + 1));
 					w.XmlWriter.WriteElementString("md5", new MD5().CalcFile(file.FullName));
 					w.XmlWriter.WriteElementString("sha1", new SHA1().CalcFile(file.FullName));
 					w.XmlWriter.WriteEndElement();

@@ -32,16 +32,24 @@ namespace COFEE
 		}
 		
 		/// <summary>
-		/// The 32 characters after the last backslash select the parser, so a file name must begin
-		/// with a 32-character code. A name without a backslash or with fewer than 32 characters
-		/// after it makes Substring throw.
+		/// The 32 characters after the last folder separator select the parser, so a file name must
+		/// begin with a 32-character code. A name without a separator or with fewer than 32
+		/// characters after it makes Substring throw.
 		/// </summary>
 		protected string File2Code(object fn)
 		{
 			string tmpfn = (string)fn;
-			tmpfn = tmpfn.Substring(tmpfn.LastIndexOf(@"\"));
+			tmpfn = tmpfn.Substring(tmpfn.LastIndexOf(System.IO.Path.DirectorySeparatorChar));
 			tmpfn = tmpfn.Substring(1,32);
 			return tmpfn;
+		}
+		
+		/// <summary>
+		/// True when the file's code selects one of this correlation's parsers.
+		/// </summary>
+		public bool knows(string fn)
+		{
+			return hKey.ContainsKey(File2Code(fn));
 		}
 		
 		public void add(string fn)

@@ -6,7 +6,7 @@ namespace COFEE
 	using System.Windows.Forms;
 	using System.Management;
 
-	using Global;
+	using static COFEE.Global;
 
 	public class frmFormat : System.Windows.Forms.Form
 	{

@@ -157,27 +157,27 @@ namespace COFEE
 			app["FileName"] = this.lblFileName.Text;
 			if (cbToolNameXP.Checked && this.txtToolNameXP.Text!="")
 			{
-				if (txtToolNameXP.Text.IndexOf("\\")>0)
-					app["Tool"] = txtToolNameXP.Text.Substring(txtToolNameXP.Text.LastIndexOf("\\")+1);
+				if (txtToolNameXP.Text.IndexOf(Path.DirectorySeparatorChar)>0)
+					app["Tool"] = txtToolNameXP.Text.Substring(txtToolNameXP.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					app["Tool"] = txtToolNameXP.Text;
 			}
 			else if (cbToolName2000.Checked && this.txtToolName2000.Text!="")
 			{
-				if (txtToolName2000.Text.IndexOf("\\")>0)
-					app["Tool"] = txtToolName2000.Text.Substring(txtToolName2000.Text.LastIndexOf("\\")+1);
+				if (txtToolName2000.Text.IndexOf(Path.DirectorySeparatorChar)>0)
+					app["Tool"] = txtToolName2000.Text.Substring(txtToolName2000.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					app["Tool"] = txtToolName2000.Text;
 			}
 			else if (cbToolName2003.Checked && this.txtToolName2003.Text!="")
 			{
-				if (txtToolName2003.Text.IndexOf("\\")>0) 
-					app["Tool"] = txtToolName2003.Text.Substring(txtToolName2003.Text.LastIndexOf("\\")+1);
+				if (txtToolName2003.Text.IndexOf(Path.DirectorySeparatorChar)>0) 
+					app["Tool"] = txtToolName2003.Text.Substring(txtToolName2003.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					app["Tool"] = txtToolName2003.Text;
 			}
 			app["Arguments"] = this.txtArguments.Text;
-			app["VendorName"] = txtVendorName.Text;
+			app["VendorCompany"] = txtVendorName.Text;
 			app["VendorLink"] = txtVendorLink.Text;
 			app["Family"] = cbFamily.SelectedItem;
 			// Maps the display name back to its extension, e.g. "Memory Dump" to "dd".
@@ -199,8 +199,8 @@ namespace COFEE
 			// bin.
 			foreach(string r in lbRequire.Items){
 				string filename;
-				if (r.IndexOf("\\")>=0)
-					filename = r.Substring(r.LastIndexOf("\\")+1);
+				if (r.IndexOf(Path.DirectorySeparatorChar)>=0)
+					filename = r.Substring(r.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					filename=r;
 				reference.Add(filename);
@@ -616,8 +616,8 @@ namespace COFEE
 							// the per-OS ones.
 							string filename;
 							// copy selected tool to specific directory
-							if (txtToolNameXP.Text.LastIndexOf("\\")>=0)
-								filename = txtToolNameXP.Text.Substring(txtToolNameXP.Text.LastIndexOf("\\")+1);
+							if (txtToolNameXP.Text.LastIndexOf(Path.DirectorySeparatorChar)>=0)
+								filename = txtToolNameXP.Text.Substring(txtToolNameXP.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 							else 
 								filename = txtToolNameXP.Text;
 							
@@ -636,43 +636,43 @@ namespace COFEE
 								// if WXP
 								if (cbToolNameXP.Checked)
 								{
-									// Per-OS copies prefix the name, e.g. bin\WinXPfoo.exe. An
+									// Per-OS copies go into the OS folders, e.g. bin\WinXP\foo.exe. An
 									// unchecked OS gets unsupport.exe under the name it would have
 									// used.
-									target = Application.StartupPath + "\\bin\\WinXP" + filename;
+									target = Application.StartupPath + "\\bin\\WinXP\\" + filename;
 									if (txtToolNameXP.Text.ToLower() != target.ToLower())
 										File.Copy(txtToolNameXP.Text, target, true);
 								}
 								else
 									File.Copy(Application.StartupPath + "\\bin\\unsupport.exe",
-										Application.StartupPath + "\\bin\\WinXP" + filename, true);
+										Application.StartupPath + "\\bin\\WinXP\\" + filename, true);
 								// if W2K
 								if (cbToolName2000.Checked)
 								{
-									target = Application.StartupPath + "\\bin\\Win2k" + filename;
+									target = Application.StartupPath + "\\bin\\Win2k\\" + filename;
 									if (txtToolName2000.Text.ToLower() != target.ToLower())
 										File.Copy(txtToolName2000.Text, target, true);
 								}
 								else
 									File.Copy(Application.StartupPath + "\\bin\\unsupport.exe",
-										Application.StartupPath + "\\bin\\Win2k" + filename, true);
+										Application.StartupPath + "\\bin\\Win2k\\" + filename, true);
 								// if W2K3
 								if (cbToolName2003.Checked)
 								{
-									target = Application.StartupPath +"\\bin\\Win2k03" + filename;
+									target = Application.StartupPath +"\\bin\\Win2k03\\" + filename;
 									if (txtToolName2003.Text.ToLower() != target.ToLower())
 										File.Copy(txtToolName2003.Text, target, true);
 								}
 								else
 									File.Copy(Application.StartupPath + "\\bin\\unsupport.exe",
-										Application.StartupPath + "\\bin\\Win2k3" + filename, true);
+										Application.StartupPath + "\\bin\\Win2k03\\" + filename, true);
 							}
 							string filename2;
 							// copy reference to specific directory
 							foreach(string r in lbRequire.Items){
 								// With no backslash, LastIndexOf returns -1 and the whole string
 								// is used.
-								filename2 = r.Substring(r.LastIndexOf("\\")+1);
+								filename2 = r.Substring(r.LastIndexOf(Path.DirectorySeparatorChar)+1);
 								target = Application.StartupPath + "\\bin\\" + filename2;
 								if (r.ToLower()!=target.ToLower())
 									File.Copy(r, target, true);
