@@ -102,6 +102,16 @@ namespace COFEE.Tests
 			return ((string)app["FileName"]).Substring(0, 32);
 		}
 
+		/// <summary>
+		/// True once the console got the message; the reader may take a moment after the Put.
+		/// </summary>
+		public static bool Said(string message)
+		{
+			for (int i = 0; i < 50 && !Console.Contains(message); i++)
+				Thread.Sleep(100);
+			return Console.Contains(message);
+		}
+
 		public void Dispose()
 		{
 			Environment.CurrentDirectory = Path.GetTempPath();

@@ -1,0 +1,73 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace COFEE.Tests
+{
+	[Collection("App")]
+	public class GenerateTests
+	{
+		private void Generate()
+		{
+			// As frmMain's Generate sets the manager up for the chosen drives.
+			ToolManager tm = ToolManager.instance();
+			tm.LoadSequence("fast");
+			tm.COFEESrc = AppFixture.Root + "\\bin";
+			tm.BinDir = AppFixture.Root + "\\bin";
+			tm.COFEEDrive = "e:";
+			tm.OutputDrive = "f:";
+			tm.COFEESerial = "1a2b3c";
+			tm.COFEELabel = "CASE-01";
+			tm.toolCaseNotes.Type = "Theft";
+			tm.toolCaseNotes.ID = "42";
+			tm.toolCaseNotes.ConsoleOperator = "Ann";
+			tm.toolCaseNotes.USBOperator = "Bob";
+			tm.toolCaseNotes.Description = "-EMPTY-";
+			tm.ToolGenerate();
+		}
+
+		[Fact]
+		public void ToolsNotesAndRunnerAreWrittenOntoTheDrive()
+		{
+			AppFixture.Reset();
+			string key = AppFixture.AddTool("pslist.exe", "", "process");
+			string dumper = AppFixture.AddTool("dumper.exe", "/out=%OUTFILE%", "file");
+			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "fast.cfs"), key + "\n" + dumper + "\n");
+			ToolManager.instance().RefreshHash();
+
+			Generate();
+
+			Assert.Equal(ToolManager.ToolGenerateResult.Success, ToolManager.instance().eToolGenerateResult);
+			string drive = Path.Combine(AppFixture.Drives, "E:");
+			Assert.Equal("tool pslist.exe", File.ReadAllText(Path.Combine(drive, "tools", "pslist.exe")));
+			Assert.Contains("Case ID : 42\r\nConsole Operator : Ann\r\n", File.ReadAllText(Path.Combine(drive, "tools", "CaseNotes.txt")));
+			string runner = File.ReadAllText(Path.Combine(drive, "runner.bat"));
+			Assert.Contains("find /i \"001A-2B3C\"", runner);
+			Assert.Contains("echo %DATE% %TIME% -- [Start pslist.exe ]>>COFEE.log\r\n" +
+				"\"%TOOLS%\\pslist.exe\"  > \"" + key + ".txt\" 2> \"" + key + ".log\"\r\n" +
+				"echo %DATE% %TIME% -- [End pslist.exe ]>>COFEE.log\r\n", runner);
+			// An output named in the arguments is written by the tool itself, as the log shows it.
+			Assert.Contains("[Start dumper.exe /out=" + dumper + ".txt]>>COFEE.log\r\n" +
+				"\"%TOOLS%\\dumper.exe\" /out=" + dumper + ".txt 2> \"" + dumper + ".log\"\r\n", runner);
+			Assert.True(runner.IndexOf(key + ".txt") < runner.IndexOf(dumper + ".txt"));
+			Assert.Contains("[Start ver ]", runner);
+			Assert.Equal("CASE-01", File.ReadAllText(drive + ".label"));
+		}
+
+		[Fact]
+		public void ChangedToolStopsWithHashMismatch()
+		{
+			AppFixture.Reset();
+			string key = AppFixture.AddTool("pslist.exe", "", "process");
+			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "fast.cfs"), key + "\n");
+			ToolManager.instance().RefreshHash();
+			File.WriteAllText(Path.Combine(AppFixture.Root, "bin", "pslist.exe"), "changed");
+			File.Delete(Path.Combine(AppFixture.Drives, "E:", "runner.bat"));
+
+			Generate();
+
+			Assert.Equal(ToolManager.ToolGenerateResult.HashMismatch, ToolManager.instance().eToolGenerateResult);
+			Assert.False(File.Exists(Path.Combine(AppFixture.Drives, "E:", "runner.bat")));
+		}
+	}
+}
