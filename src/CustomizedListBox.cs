@@ -80,8 +80,8 @@ namespace COFEE
 
 		public int NewRow(bool g)
 		{
-			// Cells start as the integer 0, so NewRow sets them to "" before the string casts in
-			// drawing, tooltips and key search read them.
+			// Cells start as "", since Mono draws a row as soon as it is added, before NewRow sets
+			// them; the string casts in drawing, tooltips and key search read them.
 			this.Items.Add(new ColorizedRow(ColumnCount, g));
 			for (int i=0;i<ColumnCount;i++)
 			{
@@ -390,7 +390,7 @@ namespace COFEE
 				BackgroundColor = Color.White;
 				this.Cells = new ArrayList(col);
 				for (int i=0;i<col;i++)
-					this.Cells.Add(0);
+					this.Cells.Add("");
 				bGroup = g;
 			}
 

@@ -157,21 +157,21 @@ namespace COFEE
 			app["FileName"] = this.lblFileName.Text;
 			if (cbToolNameXP.Checked && this.txtToolNameXP.Text!="")
 			{
-				if (txtToolNameXP.Text.IndexOf(Path.DirectorySeparatorChar)>0)
+				if (txtToolNameXP.Text.IndexOf(Path.DirectorySeparatorChar)>=0)
 					app["Tool"] = txtToolNameXP.Text.Substring(txtToolNameXP.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					app["Tool"] = txtToolNameXP.Text;
 			}
 			else if (cbToolName2000.Checked && this.txtToolName2000.Text!="")
 			{
-				if (txtToolName2000.Text.IndexOf(Path.DirectorySeparatorChar)>0)
+				if (txtToolName2000.Text.IndexOf(Path.DirectorySeparatorChar)>=0)
 					app["Tool"] = txtToolName2000.Text.Substring(txtToolName2000.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					app["Tool"] = txtToolName2000.Text;
 			}
 			else if (cbToolName2003.Checked && this.txtToolName2003.Text!="")
 			{
-				if (txtToolName2003.Text.IndexOf(Path.DirectorySeparatorChar)>0) 
+				if (txtToolName2003.Text.IndexOf(Path.DirectorySeparatorChar)>=0) 
 					app["Tool"] = txtToolName2003.Text.Substring(txtToolName2003.Text.LastIndexOf(Path.DirectorySeparatorChar)+1);
 				else
 					app["Tool"] = txtToolName2003.Text;

@@ -43,7 +43,14 @@ namespace COFEE.Tests
 					}
 					else if (answer != null)
 					{
-						answer(f);
+						// Answered after the tick, so that a message box the answer opens is
+						// closed by the next one.
+						Form dialog = f;
+						f.BeginInvoke(new MethodInvoker(delegate
+						{
+							if (!dialog.IsDisposed && dialog.Visible)
+								answer(dialog);
+						}));
 					}
 				}
 			};
