@@ -67,6 +67,33 @@ namespace COFEE.Tests
 		}
 
 		[Fact]
+		public void CheckSumRefreshListsTheToolsUnderBin()
+		{
+			AppFixture.Reset();
+			File.WriteAllText(Path.Combine(AppFixture.Root, "bin", "a.exe"), "a");
+			File.WriteAllText(Path.Combine(AppFixture.Root, "bin", "WinXP", "b.dll"), "b");
+			File.WriteAllText(Path.Combine(AppFixture.Root, "bin", "readme.txt"), "c");
+			ArrayList messages;
+			frmMain main = Start(out messages);
+			try
+			{
+				messages = UI.Answer(delegate { UI.Click(main, "btnRefreshCheckSum"); }, null);
+				Assert.Equal(new object[] { "Done" }, messages.ToArray());
+				string sums = File.ReadAllText(Path.Combine(AppFixture.Root, "BinCheckSum"));
+				string b = Path.Combine(AppFixture.Root, "bin", "WinXP", "b.dll");
+				Assert.Contains("<name>" + Path.Combine("WinXP", "b.dll") + "</name><md5>" + new MD5().CalcFile(b) +
+					"</md5><sha1>" + new SHA1().CalcFile(b) + "</sha1>", sums);
+				Assert.Contains("<name>a.exe</name>", sums);
+				Assert.DoesNotContain("readme.txt", sums);
+				Assert.Equal(3, ToolManager.instance().CheckSum.Count);
+			}
+			finally
+			{
+				main.Close();
+			}
+		}
+
+		[Fact]
 		public void AboutBoxOpensWithItsResources()
 		{
 			frmAbout about = new frmAbout();
