@@ -167,7 +167,8 @@ namespace COFEE
 
 
 			// The console thread is a foreground thread. The process stays alive until ToExit
-			// aborts it.
+			// aborts it. It hands its text to the form's thread, which needs the window for that.
+			this.CreateHandle();
 			stdout = new Thread(new ThreadStart(ConsoleOut));
 			stdout.Start();
 
@@ -177,13 +178,15 @@ namespace COFEE
 
 		/// <summary>
 		/// Loops forever, appending each item from Global.CofeeBuffer to the console. It ends only
-		/// through the Abort in ToExit.
+		/// through the Abort in ToExit. The text is appended on the form's thread, since Mono's
+		/// controls hang when another thread uses them.
 		/// </summary>
 		private void ConsoleOut()
 		{
 			while (true)
 			{
-				txtConsole.AppendText((string) Global.CofeeBuffer.Get());
+				string text = (string) Global.CofeeBuffer.Get();
+				txtConsole.BeginInvoke(new MethodInvoker(delegate { txtConsole.AppendText(text); }));
 			}
 		}
 
@@ -1118,12 +1121,12 @@ namespace COFEE
 
 
 		/// <summary>
-		/// Generation runs on its own thread, so the form keeps handling input while it works.
+		/// Generation runs on the form's thread, since Mono's controls hang when another thread
+		/// uses them; the console shows its messages as the form gets to them.
 		/// </summary>
 		private void btnToolGenerate_Click(object sender, System.EventArgs e)
 		{
-			Thread mythread = new Thread(new ThreadStart(ToolGenerateProgress));
-			mythread.Start();
+			ToolGenerateProgress();
 		}
 
 		/// <summary>
@@ -1221,11 +1224,20 @@ namespace COFEE
 			ToolManager.instance().reportCaseNotes.Description = txtSceneDescription.Text == string.Empty ? 
 				"- EMPTY -" : txtSceneDescription.Text;
 			ToolManager.instance().ReportGenerate();
-			// Passing the folder path to Process.Start opens it in the shell.
-			if (DialogResult.Yes == MessageBox.Show(this, "Do you want to open target folder?",
-				"Report Generation is Completed", MessageBoxButtons.YesNo, 
-				MessageBoxIcon.Information, MessageBoxDefaultButton.Button1))
-				Process.Start(txtOutputFolder.Text);
+			// Passing the folder path to Process.Start opens it in the shell; where no shell can open
+			// it, as under Mono here, the error goes to the console as in muFileList_Click.
+			try
+			{
+				if (DialogResult.Yes == MessageBox.Show(this, "Do you want to open target folder?",
+					"Report Generation is Completed", MessageBoxButtons.YesNo, 
+					MessageBoxIcon.Information, MessageBoxDefaultButton.Button1))
+					Process.Start(txtOutputFolder.Text);
+			}
+			catch (Exception exception)
+			{
+				Global.CofeeBuffer.Put(exception.Message + Environment.NewLine);
+				Global.SysLog.WriteLine(exception.Message);
+			}
 
 			btnReportGenerate.Enabled = true;
 		}
@@ -1233,8 +1245,7 @@ namespace COFEE
 
 		private void btnReportGenerate_Click(object sender, EventArgs e)
 		{
-			Thread mythread = new Thread(new ThreadStart(ReportGenerateProgress));
-			mythread.Start();
+			ReportGenerateProgress();
 		}
 
 		private void CheckToolGenerate()
@@ -1290,8 +1301,17 @@ namespace COFEE
 
 		private void muLog_Click(object sender, System.EventArgs e)
 		{
-			// Opens the log file written by Global.SysLog under the startup folder.
-			System.Diagnostics.Process.Start(System.Windows.Forms.Application.StartupPath + "\\log\\system.log");
+			// Opens the log file written by Global.SysLog under the startup folder; where no shell can
+			// open it, as under Mono here, the error goes to the console as in muFileList_Click.
+			try
+			{
+				System.Diagnostics.Process.Start(System.Windows.Forms.Application.StartupPath + "\\log\\system.log");
+			}
+			catch (Exception exception)
+			{
+				Global.CofeeBuffer.Put(exception.Message + Environment.NewLine);
+				Global.SysLog.WriteLine(exception.Message);
+			}
 		}
 
 		private void muFileList_Click(object sender, System.EventArgs e)
