@@ -73,7 +73,7 @@ namespace COFEE
 				runner.Append("copy \"%TOOLS%\\CaseNotes.txt\" . >nul\r\n");
 				runner.Append(Run("ver ", "ver", "version.txt", ""));
 				runner.Append("set OS=WinXP\r\n");
-				runner.Append("find \"5.0.\" version.txt >nul && set OS=Win2k\r\n");
+				runner.Append("find \"5.00.\" version.txt >nul && set OS=Win2k\r\n");
 				runner.Append("find \"5.2.\" version.txt >nul && set OS=Win2k03\r\n");
 
 				Hashtable names = new Hashtable();
@@ -106,7 +106,8 @@ namespace COFEE
 
 					string format = (string)app["OutFormat"];
 					string output = format == "dir" ? key : key + "." + format;
-					string arguments = (string)app["Arguments"];
+					// An empty Arguments element is not read back, so the entry may be missing.
+					string arguments = Convert.ToString(app["Arguments"]);
 					string exe = "\"%TOOLS%\\" + (osDependence ? "%OS%\\" : "") + runName + "\"";
 					if (arguments.IndexOf("%OUTFILE%") >= 0)
 					{

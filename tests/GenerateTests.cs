@@ -34,6 +34,8 @@ namespace COFEE.Tests
 			string dumper = AppFixture.AddTool("dumper.exe", "/out=%OUTFILE%", "file");
 			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "fast.cfs"), key + "\n" + dumper + "\n");
 			ToolManager.instance().RefreshHash();
+			// The definitions as a later start reads them back.
+			ToolManager.instance().LoadApplications();
 
 			Generate();
 
