@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.IO;
+using System.Windows.Forms;
 using Xunit;
 
 namespace COFEE.Tests
@@ -70,6 +72,60 @@ namespace COFEE.Tests
 
 			Assert.Equal(ToolManager.ToolGenerateResult.HashMismatch, ToolManager.instance().eToolGenerateResult);
 			Assert.False(File.Exists(Path.Combine(AppFixture.Drives, "E:", "runner.bat")));
+		}
+
+		[Fact]
+		public void OsDependentToolsGoIntoOsFoldersAndRenamedOnesUnderRandomNames()
+		{
+			AppFixture.Reset();
+			string key = AppFixture.AddTool("osdep.exe", "-a", "misc");
+			Hashtable app = (Hashtable)ToolManager.instance().Applications[key];
+			app["OsDependence"] = "TRUE";
+			app["Rename"] = "TRUE";
+			foreach (string os in new string[] { "WinXP", "Win2k", "Win2k03" })
+				File.WriteAllText(Path.Combine(AppFixture.Root, "bin", os, "osdep.exe"), os);
+			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "fast.cfs"), key + "\n");
+			ToolManager.instance().RefreshHash();
+
+			Generate();
+
+			Assert.Equal(ToolManager.ToolGenerateResult.Success, ToolManager.instance().eToolGenerateResult);
+			string tools = Path.Combine(AppFixture.Drives, "E:", "tools");
+			string[] copies = Directory.GetFiles(Path.Combine(tools, "Win2k"));
+			Assert.Single(copies);
+			string name = Path.GetFileName(copies[0]);
+			Assert.NotEqual("osdep.exe", name);
+			Assert.Equal("Win2k", File.ReadAllText(copies[0]));
+			Assert.Equal("Win2k03", File.ReadAllText(Path.Combine(tools, "Win2k03", name)));
+			string runner = File.ReadAllText(Path.Combine(AppFixture.Drives, "E:", "runner.bat"));
+			Assert.Contains("[Start osdep.exe -a]>>COFEE.log\r\n\"%TOOLS%\\%OS%\\" + name + "\" -a > \"" + key + ".txt\"", runner);
+		}
+
+		[Fact]
+		public void BadLabelOrSystemDriveDisablesGenerate()
+		{
+			AppFixture.Reset();
+			Directory.CreateDirectory(Path.Combine(AppFixture.Drives, "C:"));
+			frmMain main = null;
+			UI.Answer(delegate { main = new frmMain(); main.Show(); }, null);
+			try
+			{
+				Button generate = (Button)UI.Get(main, "btnToolGenerate");
+				ComboBox drives = (ComboBox)UI.Get(main, "dlCOFEEUSB");
+				Assert.Equal("f:", (string)drives.SelectedItem);
+				Assert.True(generate.Enabled);
+				((TextBox)UI.Get(main, "txtLabel")).Text = "CASE/01";
+				Assert.False(generate.Enabled);
+				((TextBox)UI.Get(main, "txtLabel")).Text = "CASE-01";
+				Assert.True(generate.Enabled);
+				drives.SelectedItem = "c:";
+				Assert.False(generate.Enabled);
+			}
+			finally
+			{
+				main.Close();
+				Directory.Delete(Path.Combine(AppFixture.Drives, "C:"));
+			}
 		}
 	}
 }
