@@ -8,11 +8,6 @@ using Xunit;
 
 namespace COFEE.Tests
 {
-	[CollectionDefinition("App")]
-	public class AppCollection : ICollectionFixture<AppFixture>
-	{
-	}
-
 	/// <summary>
 	/// The run-time folder the program reads at Application.StartupPath, which under the test host
 	/// is the host's own folder: the fixture lays out what the build puts next to Security.exe and
