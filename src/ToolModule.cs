@@ -83,44 +83,45 @@ namespace COFEE
 					string tool = (string)app["Tool"];
 					bool osDependence = (string)app["OsDependence"] == "TRUE";
 
-					// A renamed tool is copied under a random name that only the runner knows.
+					// A tool is copied once, however often the sequence runs it; a renamed one under a
+					// random name that only the runner knows.
 					if (!names.ContainsKey(key))
+					{
 						names[key] = (string)app["Rename"] == "TRUE" ?
 							Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + Path.GetExtension(tool) : tool;
-					string runName = (string)names[key];
 
-					ArrayList folders = new ArrayList();
-					if (osDependence)
-						folders.AddRange(OsFolders);
-					else
-						folders.Add("");
-					foreach (string os in folders)
-					{
-						string from = os == "" ? BinDir : BinDir + Path.DirectorySeparatorChar + os;
-						string to = os == "" ? toolDir : toolDir + Path.DirectorySeparatorChar + os;
-						Directory.CreateDirectory(to);
-						File.Copy(from + Path.DirectorySeparatorChar + tool, to + Path.DirectorySeparatorChar + runName, true);
-						foreach (string r in (ArrayList)app["Require"])
-							File.Copy(from + Path.DirectorySeparatorChar + r, to + Path.DirectorySeparatorChar + r, true);
+						ArrayList folders = new ArrayList();
+						if (osDependence)
+							folders.AddRange(OsFolders);
+						else
+							folders.Add("");
+						foreach (string os in folders)
+						{
+							string from = os == "" ? BinDir : BinDir + Path.DirectorySeparatorChar + os;
+							string to = os == "" ? toolDir : toolDir + Path.DirectorySeparatorChar + os;
+							Directory.CreateDirectory(to);
+							File.Copy(from + Path.DirectorySeparatorChar + tool, to + Path.DirectorySeparatorChar + (string)names[key], true);
+							foreach (string r in (ArrayList)app["Require"])
+								File.Copy(from + Path.DirectorySeparatorChar + r, to + Path.DirectorySeparatorChar + r, true);
+						}
 					}
+					string runName = (string)names[key];
 
 					string format = (string)app["OutFormat"];
 					string output = format == "dir" ? key : key + "." + format;
 					// An empty Arguments element is not read back, so the entry may be missing.
 					string arguments = Convert.ToString(app["Arguments"]);
 					string exe = "\"%TOOLS%\\" + (osDependence ? "%OS%\\" : "") + runName + "\"";
+					string redirect = output;
 					if (arguments.IndexOf("%OUTFILE%") >= 0)
 					{
 						// The tool writes its output itself, under the name given in its arguments.
 						arguments = arguments.Replace("%OUTFILE%", output);
+						redirect = null;
 						if (format == "dir")
 							runner.Append("mkdir \"" + output + "\"\r\n");
-						runner.Append(Run(tool + " " + arguments, exe + " " + arguments, null, key + ".log"));
 					}
-					else
-					{
-						runner.Append(Run(tool + " " + arguments, exe + " " + arguments, output, key + ".log"));
-					}
+					runner.Append(Run(tool + " " + arguments, exe + " " + arguments, redirect, key + ".log"));
 				}
 
 				File.Delete(toolDir + Path.DirectorySeparatorChar + "CaseNotes.txt");

@@ -12,6 +12,7 @@ namespace System.Management
 	public class ManagementObject
 	{
 		private string deviceId;
+		private string labelFile;
 		private Hashtable properties = new Hashtable(StringComparer.OrdinalIgnoreCase);
 
 		/// <summary>
@@ -60,7 +61,8 @@ namespace System.Management
 			properties["DeviceID"] = folder.Name.ToUpper();
 			properties["Size"] = (ulong)mount.TotalSize;
 			properties["VolumeSerialNumber"] = BitConverter.ToString(hash, 0, 4).Replace("-", "");
-			properties["VolumeName"] = File.Exists(folder.FullName + ".label") ? File.ReadAllText(folder.FullName + ".label") : "";
+			labelFile = folder.FullName + ".label";
+			properties["VolumeName"] = File.Exists(labelFile) ? File.ReadAllText(labelFile) : "";
 		}
 
 		/// <summary>
@@ -68,7 +70,7 @@ namespace System.Management
 		/// </summary>
 		public void Put()
 		{
-			File.WriteAllText(Path.GetFullPath(((string)properties["Name"])) + ".label", (string)properties["VolumeName"]);
+			File.WriteAllText(labelFile, (string)properties["VolumeName"]);
 		}
 
 		internal static ArrayList Drives()
