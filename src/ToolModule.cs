@@ -32,21 +32,25 @@ namespace COFEE
 			tm.eToolGenerateResult = ToolManager.ToolGenerateResult.InComplete;
 			try
 			{
-				// Every tool and required file must match the checksums before anything is copied.
+				// Every tool and required file, from each folder it is copied from, must match the
+				// checksums before anything is copied.
 				foreach (string key in tm.RunningSequence)
 				{
 					Hashtable app = (Hashtable)tm.Applications[key];
-					string sub = (string)app["OsDependence"] == "TRUE" ? "WinXP" + Path.DirectorySeparatorChar : "";
 					ArrayList files = new ArrayList((ArrayList)app["Require"]);
 					files.Add(app["Tool"]);
-					foreach (string f in files)
+					foreach (string os in Folders(app))
 					{
-						if (!HashMatch(sub + f))
+						foreach (string f in files)
 						{
-							Global.SysLog.WriteLine("Hash Mismatch: " + sub + f);
-							Global.CofeeBuffer.Put("Hash Mismatch: " + sub + f + Environment.NewLine);
-							tm.eToolGenerateResult = ToolManager.ToolGenerateResult.HashMismatch;
-							return;
+							string name = os == "" ? f : os + Path.DirectorySeparatorChar + f;
+							if (!HashMatch(name))
+							{
+								Global.SysLog.WriteLine("Hash Mismatch: " + name);
+								Global.CofeeBuffer.Put("Hash Mismatch: " + name + Environment.NewLine);
+								tm.eToolGenerateResult = ToolManager.ToolGenerateResult.HashMismatch;
+								return;
+							}
 						}
 					}
 				}
@@ -77,6 +81,7 @@ namespace COFEE
 				runner.Append("find \"5.2.\" version.txt >nul && set OS=Win2k03\r\n");
 
 				Hashtable names = new Hashtable();
+				Hashtable runs = new Hashtable();
 				foreach (string key in tm.RunningSequence)
 				{
 					Hashtable app = (Hashtable)tm.Applications[key];
@@ -90,12 +95,7 @@ namespace COFEE
 						names[key] = (string)app["Rename"] == "TRUE" ?
 							Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + Path.GetExtension(tool) : tool;
 
-						ArrayList folders = new ArrayList();
-						if (osDependence)
-							folders.AddRange(OsFolders);
-						else
-							folders.Add("");
-						foreach (string os in folders)
+						foreach (string os in Folders(app))
 						{
 							string from = os == "" ? BinDir : BinDir + Path.DirectorySeparatorChar + os;
 							string to = os == "" ? toolDir : toolDir + Path.DirectorySeparatorChar + os;
@@ -107,8 +107,11 @@ namespace COFEE
 					}
 					string runName = (string)names[key];
 
+					// The n-th run of a tool writes under <key>n, as ReportModule counts repeated runs.
+					runs[key] = runs.ContainsKey(key) ? (int)runs[key] + 1 : 1;
+					string runKey = (int)runs[key] == 1 ? key : key + (int)runs[key];
 					string format = (string)app["OutFormat"];
-					string output = format == "dir" ? key : key + "." + format;
+					string output = format == "dir" ? runKey : runKey + "." + format;
 					// An empty Arguments element is not read back, so the entry may be missing.
 					string arguments = Convert.ToString(app["Arguments"]);
 					string exe = "\"%TOOLS%\\" + (osDependence ? "%OS%\\" : "") + runName + "\"";
@@ -121,7 +124,7 @@ namespace COFEE
 						if (format == "dir")
 							runner.Append("mkdir \"" + output + "\"\r\n");
 					}
-					runner.Append(Run(tool + " " + arguments, exe + " " + arguments, redirect, key + ".log"));
+					runner.Append(Run(tool + " " + arguments, exe + " " + arguments, redirect, runKey + ".log"));
 				}
 
 				File.Delete(toolDir + Path.DirectorySeparatorChar + "CaseNotes.txt");
@@ -149,6 +152,15 @@ namespace COFEE
 				Global.CofeeBuffer.Put(ex.Message + Environment.NewLine);
 				Global.SysLog.WriteLine(ex.Message);
 			}
+		}
+
+		/// <summary>
+		/// The folders under bin that a tool is copied from: the OS folders for a tool that is not
+		/// the same for all OS, else bin itself.
+		/// </summary>
+		private string[] Folders(Hashtable app)
+		{
+			return (string)app["OsDependence"] == "TRUE" ? OsFolders : new string[] { "" };
 		}
 
 		/// <summary>

@@ -1276,11 +1276,7 @@ namespace COFEE
 		private void dlOutputUSB_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			Global.SysLog.WriteLine("Change Output USB to " + dlOutputUSB.Drive);
-			// Uses the system drive cached at construction and checks only that rule. It does not
-			// check the label or the serial.
-			btnToolGenerate.Enabled = dlCOFEEUSB.Drive.ToUpper() != this.SystemDrive && 
-				dlOutputUSB.Drive.ToUpper() != this.SystemDrive;
-			
+			CheckToolGenerate();
 		}
 
 		private void cbMode_SelectedIndexChanged(object sender, System.EventArgs e)

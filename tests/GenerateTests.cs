@@ -34,7 +34,7 @@ namespace COFEE.Tests
 			AppFixture.Reset();
 			string key = AppFixture.AddTool("pslist.exe", "", "process");
 			string dumper = AppFixture.AddTool("dumper.exe", "/out=%OUTFILE%", "file");
-			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "fast.cfs"), key + "\n" + dumper + "\n");
+			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "fast.cfs"), key + "\n" + dumper + "\n" + key + "\n");
 			ToolManager.instance().RefreshHash();
 			// The definitions as a later start reads them back.
 			ToolManager.instance().LoadApplications();
@@ -54,6 +54,9 @@ namespace COFEE.Tests
 			Assert.Contains("[Start dumper.exe /out=" + dumper + ".txt]>>COFEE.log\r\n" +
 				"\"%TOOLS%\\dumper.exe\" /out=" + dumper + ".txt 2> \"" + dumper + ".log\"\r\n", runner);
 			Assert.True(runner.IndexOf(key + ".txt") < runner.IndexOf(dumper + ".txt"));
+			// A second run of a tool writes its own output, as the report counts it.
+			Assert.True(runner.IndexOf(dumper + ".txt") < runner.IndexOf(
+				"\"%TOOLS%\\pslist.exe\"  > \"" + key + "2.txt\" 2> \"" + key + "2.log\"\r\n"));
 			Assert.Contains("[Start ver ]", runner);
 			Assert.Equal("CASE-01", File.ReadAllText(drive + ".label"));
 		}
@@ -99,6 +102,11 @@ namespace COFEE.Tests
 			Assert.Equal("Win2k03", File.ReadAllText(Path.Combine(tools, "Win2k03", name)));
 			string runner = File.ReadAllText(Path.Combine(AppFixture.Drives, "E:", "runner.bat"));
 			Assert.Contains("[Start osdep.exe -a]>>COFEE.log\r\n\"%TOOLS%\\%OS%\\" + name + "\" -a > \"" + key + ".txt\"", runner);
+
+			// Each OS copy is checked, not only the WinXP one.
+			File.AppendAllText(Path.Combine(AppFixture.Root, "bin", "Win2k", "osdep.exe"), "changed");
+			Generate();
+			Assert.Equal(ToolManager.ToolGenerateResult.HashMismatch, ToolManager.instance().eToolGenerateResult);
 		}
 
 		[Fact]
@@ -115,6 +123,8 @@ namespace COFEE.Tests
 				Assert.Equal("f:", (string)drives.SelectedItem);
 				Assert.True(generate.Enabled);
 				((TextBox)UI.Get(main, "txtLabel")).Text = "CASE/01";
+				Assert.False(generate.Enabled);
+				((ComboBox)UI.Get(main, "dlOutputUSB")).SelectedItem = "e:";
 				Assert.False(generate.Enabled);
 				((TextBox)UI.Get(main, "txtLabel")).Text = "CASE-01";
 				Assert.True(generate.Enabled);

@@ -17,6 +17,9 @@ namespace Microsoft.VisualBasic.Compatibility.VB6
 				if (Char.IsLetter(d.Name[0]))
 					Items.Add(d.Name.ToLower());
 			}
+			// As the real list, it starts with a drive chosen; here, having no current drive, the first.
+			if (Items.Count > 0)
+				SelectedIndex = 0;
 		}
 
 		/// <summary>
