@@ -628,7 +628,7 @@ namespace COFEE
 								target = Application.StartupPath + "\\bin\\" + filename;
 								// Skips the copy when the tool already sits at the target, so a
 								// file is never copied onto itself.
-								if (txtToolNameXP.Text != target)
+								if (Path.GetFullPath(txtToolNameXP.Text) != Path.GetFullPath(target))
 									File.Copy(txtToolNameXP.Text, target, true);
 							}
 							else
@@ -640,7 +640,7 @@ namespace COFEE
 									// unchecked OS gets unsupport.exe under the name it would have
 									// used.
 									target = Application.StartupPath + "\\bin\\WinXP\\" + filename;
-									if (txtToolNameXP.Text.ToLower() != target.ToLower())
+									if (Path.GetFullPath(txtToolNameXP.Text).ToLower() != Path.GetFullPath(target).ToLower())
 										File.Copy(txtToolNameXP.Text, target, true);
 								}
 								else
@@ -650,7 +650,7 @@ namespace COFEE
 								if (cbToolName2000.Checked)
 								{
 									target = Application.StartupPath + "\\bin\\Win2k\\" + filename;
-									if (txtToolName2000.Text.ToLower() != target.ToLower())
+									if (Path.GetFullPath(txtToolName2000.Text).ToLower() != Path.GetFullPath(target).ToLower())
 										File.Copy(txtToolName2000.Text, target, true);
 								}
 								else
@@ -660,7 +660,7 @@ namespace COFEE
 								if (cbToolName2003.Checked)
 								{
 									target = Application.StartupPath +"\\bin\\Win2k03\\" + filename;
-									if (txtToolName2003.Text.ToLower() != target.ToLower())
+									if (Path.GetFullPath(txtToolName2003.Text).ToLower() != Path.GetFullPath(target).ToLower())
 										File.Copy(txtToolName2003.Text, target, true);
 								}
 								else
@@ -668,14 +668,17 @@ namespace COFEE
 										Application.StartupPath + "\\bin\\Win2k03\\" + filename, true);
 							}
 							string filename2;
-							// copy reference to specific directory
+							// copy reference to specific directory, the OS folders for separate OS tools
 							foreach(string r in lbRequire.Items){
 								// With no backslash, LastIndexOf returns -1 and the whole string
 								// is used.
 								filename2 = r.Substring(r.LastIndexOf(Path.DirectorySeparatorChar)+1);
-								target = Application.StartupPath + "\\bin\\" + filename2;
-								if (r.ToLower()!=target.ToLower())
-									File.Copy(r, target, true);
+								foreach (string os in cbOS.Checked ? new string[] { "" } : new string[] { "WinXP\\", "Win2k\\", "Win2k03\\" })
+								{
+									target = Application.StartupPath + "\\bin\\" + os + filename2;
+									if (Path.GetFullPath(r).ToLower()!=Path.GetFullPath(target).ToLower())
+										File.Copy(r, target, true);
+								}
 							}
 						}
 						else

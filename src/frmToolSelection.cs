@@ -698,7 +698,7 @@ public class frmToolSelection : System.Windows.Forms.Form {
 
   private class GroupByFamily:CustomizedListBox.Groups {
     public GroupByFamily() {
-      names=new object[] { "network","process","services","users","password","policy","registry","log","file","memory","search","misc" };
+      names=new object[] { "network","process","services","users","password","policy","registry","log","file","memory","opt_tool","misc" };
     }
 
     /// <summary>

@@ -94,6 +94,16 @@ namespace COFEE.Tests
 			messages = Add(selection, delegate(frmToolProperty f) { ((TextBox)UI.Get(f, "txtToolNameXP")).Text = tool; });
 			Assert.Equal(new object[] { "The Command has already existed" }, messages.ToArray());
 			Assert.Equal(1, ((CustomizedListBox)UI.Get(selection, "lbWhole")).Count());
+
+			// The tool picked from bin itself, with other arguments, is not copied onto itself.
+			messages = Add(selection, delegate(frmToolProperty f)
+			{
+				((TextBox)UI.Get(f, "txtToolNameXP")).Text = Bin("mytool.exe");
+				((TextBox)UI.Get(f, "txtArguments")).Text = "-a";
+			});
+			Assert.Empty(messages);
+			Assert.Equal("my tool", File.ReadAllText(Bin("mytool.exe")));
+			Assert.Equal(2, ((CustomizedListBox)UI.Get(selection, "lbWhole")).Count());
 			selection.Close();
 		}
 
@@ -102,6 +112,7 @@ namespace COFEE.Tests
 		{
 			AppFixture.Reset();
 			string tool = External("ostool.exe", "xp tool");
+			string require = External("oshelper.dll", "helper");
 			frmToolSelection selection = Open();
 
 			Add(selection, delegate(frmToolProperty f)
@@ -110,6 +121,7 @@ namespace COFEE.Tests
 				((TextBox)UI.Get(f, "txtToolNameXP")).Text = tool;
 				((CheckBox)UI.Get(f, "cbToolName2000")).Checked = false;
 				((TextBox)UI.Get(f, "txtToolName2003")).Text = tool;
+				((ListBox)UI.Get(f, "lbRequire")).Items.Add(require);
 			});
 
 			Assert.Equal("xp tool", File.ReadAllText(Bin(Path.Combine("WinXP", "ostool.exe"))));
@@ -117,6 +129,11 @@ namespace COFEE.Tests
 			Assert.Equal("xp tool", File.ReadAllText(Bin(Path.Combine("Win2k03", "ostool.exe"))));
 			Assert.Contains("<name>" + Path.Combine("WinXP", "ostool.exe") + "</name>",
 				File.ReadAllText(Path.Combine(AppFixture.Root, "BinCheckSum")));
+			// Its required file is in each OS folder, where the include check looks for it.
+			foreach (string os in new string[] { "WinXP", "Win2k", "Win2k03" })
+				Assert.Equal("helper", File.ReadAllText(Bin(Path.Combine(os, "oshelper.dll"))));
+			Assert.Empty(UI.Answer(delegate { Include(selection, "ostool.exe"); }, null));
+			Assert.Equal(1, ((CustomizedListBox)UI.Get(selection, "lbRun")).Count());
 			// LoadSequence finds it under bin/WinXP.
 			string key = new MD5().CalcStr("|ostool.exe |");
 			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "os.cfs"), key + "\n");
@@ -145,7 +162,7 @@ namespace COFEE.Tests
 			AppFixture.Reset();
 			string a = AppFixture.AddTool("a.exe", "", "network");
 			string b = AppFixture.AddTool("b.exe", "", "process");
-			string c = AppFixture.AddTool("c.exe", "", "file");
+			string c = AppFixture.AddTool("c.exe", "", "opt_tool");
 			frmToolSelection selection = Open();
 
 			Include(selection, "c.exe");
@@ -155,6 +172,9 @@ namespace COFEE.Tests
 			Assert.Equal(5, whole.Count());
 			Assert.True(whole.IsGroupLabel(0));
 			Assert.Equal(3, Row(whole, "b.exe") + 2);
+			// By family, a tool stands under the family Add Tool stored.
+			((ContextMenu)UI.Get(selection, "muWhole")).MenuItems[5].PerformClick();
+			Assert.Equal("opt_tool", (string)whole.Get(Row(whole, "c.exe") - 1, 0));
 
 			// Save Order writes save/mine.cfs; Load Order reads it back.
 			UI.Answer(delegate { UI.Click(selection, "btnSave"); }, delegate(Form f)
