@@ -75,7 +75,8 @@ namespace COFEE
 		public void TraceFile(FileInfo file, int level, object obj)
 		{
 			paths.Add(file.FullName);
-			string strPath = file.FullName.Replace(((string)obj) + Path.DirectorySeparatorChar, "");
+			// CheckSumTXT names files with "\" as the separator, whatever the platform's.
+			string strPath = file.FullName.Replace(((string)obj) + Path.DirectorySeparatorChar, "").Replace(Path.DirectorySeparatorChar, '\\');
 			strPath = strPath.ToLower();
 
 			if (VerifyResult.ContainsKey(strPath))

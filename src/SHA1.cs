@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Text;
 
 namespace COFEE
 {
@@ -11,11 +10,6 @@ namespace COFEE
 	{
 		public SHA1()
 		{
-		}
-
-		public string CalcStr(string str)
-		{
-			return MD5.Hex(System.Security.Cryptography.SHA1.Create().ComputeHash(Encoding.UTF8.GetBytes(str)));
 		}
 
 		public string CalcFile(string path)

@@ -1224,14 +1224,13 @@ namespace COFEE
 			ToolManager.instance().reportCaseNotes.Description = txtSceneDescription.Text == string.Empty ? 
 				"- EMPTY -" : txtSceneDescription.Text;
 			ToolManager.instance().ReportGenerate();
-			// Passing the folder path to Process.Start opens it in the shell; where no shell can open
-			// it, as under Mono here, the error goes to the console as in muFileList_Click.
+			// The folder is opened in the shell; an error goes to the console as in muFileList_Click.
 			try
 			{
 				if (DialogResult.Yes == MessageBox.Show(this, "Do you want to open target folder?",
 					"Report Generation is Completed", MessageBoxButtons.YesNo, 
 					MessageBoxIcon.Information, MessageBoxDefaultButton.Button1))
-					Process.Start(txtOutputFolder.Text);
+					OpenInShell(txtOutputFolder.Text);
 			}
 			catch (Exception exception)
 			{
@@ -1297,17 +1296,29 @@ namespace COFEE
 
 		private void muLog_Click(object sender, System.EventArgs e)
 		{
-			// Opens the log file written by Global.SysLog under the startup folder; where no shell can
-			// open it, as under Mono here, the error goes to the console as in muFileList_Click.
+			// Opens the log file written by Global.SysLog under the startup folder; an error goes to
+			// the console as in muFileList_Click.
 			try
 			{
-				System.Diagnostics.Process.Start(System.Windows.Forms.Application.StartupPath + "\\log\\system.log");
+				OpenInShell(System.Windows.Forms.Application.StartupPath + "\\log\\system.log");
 			}
 			catch (Exception exception)
 			{
 				Global.CofeeBuffer.Put(exception.Message + Environment.NewLine);
 				Global.SysLog.WriteLine(exception.Message);
 			}
+		}
+
+		/// <summary>
+		/// Hands a file or folder to the desktop's default application; on Unix through xdg-open,
+		/// which takes the path as the file system names it.
+		/// </summary>
+		private void OpenInShell(string path)
+		{
+			if (Environment.OSVersion.Platform == PlatformID.Unix)
+				Process.Start("xdg-open", "\"" + Path.GetFullPath(path) + "\"");
+			else
+				Process.Start(path);
 		}
 
 		private void muFileList_Click(object sender, System.EventArgs e)

@@ -72,7 +72,9 @@ namespace COFEE.Tests
 			Logged(log, "dumper.exe " + dumper, 5);
 			Write("COFEE.log", log.ToString());
 			Write("CheckSumTXT", new SHA1().CalcFile(Path.Combine(raw, pslist + ".txt")) + " " + pslist + ".txt\r\n" +
-				new string('0', 40) + " " + tasklist + ".txt\r\n");
+				new string('0', 40) + " " + tasklist + ".txt\r\n" +
+				new SHA1().CalcFile(Path.Combine(raw, dumper, "a.txt")) + " " + dumper + "\\a.txt\r\n" +
+				new SHA1().CalcFile(Path.Combine(raw, dumper, "sub", "b.txt")) + " " + dumper + "\\sub\\b.txt\r\n");
 
 			string duplicate = Path.Combine(AppFixture.Drives, "copy");
 			Directory.CreateDirectory(output);
@@ -98,6 +100,7 @@ namespace COFEE.Tests
 
 			page = Page(dumper + ".xml");
 			Assert.Contains("<START_TIME>12/14/2026 10:00:05.00</START_TIME>", page);
+			Assert.Contains("<hash>Success</hash>", page);
 			Assert.Contains("<location>..\\raw\\" + dumper + "_sub_b.txt</location>", page);
 			Assert.True(File.Exists(Path.Combine(output, "raw", dumper + "_sub_b.txt")));
 			Assert.True(File.Exists(Path.Combine(duplicate, Path.GetFileName(raw), dumper, "sub", "b.txt")));
