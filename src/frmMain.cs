@@ -85,7 +85,6 @@ namespace COFEE
 		private System.Windows.Forms.MenuItem menuItem1;
 		private System.Windows.Forms.MenuItem menuItem2;
 		
-		private String SystemDrive = Environment.GetEnvironmentVariable("SystemDrive").ToUpper();
 		
 		
 		public frmMain()
