@@ -18,7 +18,8 @@ namespace COFEE
     [MethodImpl(MethodImplOptions.Synchronized)]
     public void Put(object value) 						// put item into the buffer
 		{
-			if (number == size)
+			// Rechecked after each wake, since the pulse may have been meant for another waiter.
+			while (number == size)
 			{
 				Console.WriteLine("Cannot put -- Buffer full");
 				Monitor.Wait(this);
@@ -28,14 +29,14 @@ namespace COFEE
 			Console.WriteLine("Put " + value);
 			// With size 1 the modulo keeps both positions at 0.
 			putpos = (putpos + 1) % size;
-			// The count only reaches 1 from empty, so this wakes a consumer waiting in Get.
+			// The count only reaches 1 from empty, so this wakes the consumers waiting in Get.
 			if (number == 1)
-				Monitor.Pulse(this);
+				Monitor.PulseAll(this);
 		}
     [MethodImpl(MethodImplOptions.Synchronized)]
 	  public object Get() 								// take item out of the buffer
 		{
-			if (number == 0)
+			while (number == 0)
 			{
 				Console.WriteLine("Buffer empty");
 				Monitor.Wait(this);
@@ -44,9 +45,9 @@ namespace COFEE
 			object value = buffer[getpos];
 			Console.WriteLine("Get " + value);
 			getpos = (getpos + 1) % size;
-			// Reaching 0 means a slot was freed, so this wakes a producer waiting in Put.
+			// Reaching 0 means a slot was freed, so this wakes the producers waiting in Put.
 			if (number == 0)
-				Monitor.Pulse(this);
+				Monitor.PulseAll(this);
 			return value;
 		}
 	}

@@ -79,6 +79,7 @@ namespace COFEE
 							// For an unknown version, pslist is cleared so that print returns
 							// false and no report is written from data that could not be parsed.
 							pslist = string.Empty;
+							rf.Close();
 							return;
 						}
 					}

@@ -102,6 +102,7 @@ namespace COFEE
         // build the report page for each tool output folder
         private void ProcessDir(DirectoryInfo dir, int level, object obj)
         {
+            XmlTextWriter writer = null;
             try
             {
                 if (level == 1)
@@ -127,7 +128,7 @@ namespace COFEE
                     nCurrentCount++;
                     Global.CofeeBuffer.Put("[" + nCurrentCount + "/" + nTotalCount + "]" + strpath + @"\" + fn + "." + this.OutputFormat.ToLower() + "\r\n");
 
-                    XmlTextWriter writer = new XmlTextWriter(strpath + @"\" + fn + ".xml", Encoding.UTF8);
+                    writer = new XmlTextWriter(strpath + @"\" + fn + ".xml", Encoding.UTF8);
                     writer.WriteStartDocument();
                     writer.WriteProcessingInstruction("xml-stylesheet", "href='style.xsl' type='text/xsl'");
                     writer.WriteStartElement("Raw");
@@ -139,9 +140,9 @@ namespace COFEE
                             string strfile = (string)objpath;
                             // remove the path item
                             string strfile2 = strfile.Replace(dir.FullName, dir.Name);
-                            string strioall = strfile.Substring(strfile.LastIndexOf("."));
+                            string strioall = Path.GetExtension(strfile);
 
-                            if (Regex.IsMatch(strioall, "jpg"))
+                            if (Regex.IsMatch(strioall, "jpg", RegexOptions.IgnoreCase))
                             {
                                 // copy jpg file into output folder 
                                 string path_out = OutputFolder + "\\images\\" + strfile2.Replace(Path.DirectorySeparatorChar, '_');
@@ -285,11 +286,18 @@ namespace COFEE
                 Global.SysLog.WriteLine(e.Message);
                 Global.CofeeBuffer.Put(e.Message + "\r\n");
             }
+            finally
+            {
+                // A page left by a failure is closed too.
+                if (writer != null)
+                    writer.Close();
+            }
         }
 
 		// progress file
 		private void ProcessFile(FileInfo file, int level, object obj)
 		{
+			XmlTextWriter writer = null;
 			try
 			{
 				if (level <= 1)
@@ -322,7 +330,7 @@ namespace COFEE
 
 								++nCurrentCount;
 								Global.CofeeBuffer.Put("[" + nCurrentCount + "/" + nTotalCount + "]" + erun + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + "." + OutputFormat.ToLower() + "\r\n");
-								XmlTextWriter writer = new XmlTextWriter(erun + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + ".xml", Encoding.UTF8);
+								writer = new XmlTextWriter(erun + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + ".xml", Encoding.UTF8);
 								writer.WriteStartDocument();
 								writer.WriteProcessingInstruction("xml-stylesheet", "href='style.xsl' type='text/xsl'");
 								writer.WriteStartElement("Raw");
@@ -344,6 +352,7 @@ namespace COFEE
 											p.StartInfo.Arguments = "\"" + file.FullName + "\" \"" + Application.StartupPath + "\\resource\\utf8.txt\"";
 											p.Start();
 											p.WaitForExit();
+											p.Close();
 											readFile = new ReadFile(Application.StartupPath + "\\resource\\utf8.txt");
 										}
 										else
@@ -555,6 +564,12 @@ namespace COFEE
 				Console.WriteLine(e.Message);
 				Global.SysLog.WriteLine(e.Message);
 				Global.CofeeBuffer.Put(e.Message + "\r\n");
+			}
+			finally
+			{
+				// A page left by a failure is closed too.
+				if (writer != null)
+					writer.Close();
 			}
 		}
 

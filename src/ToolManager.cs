@@ -108,12 +108,13 @@ namespace COFEE
 	
 		private void ReadToolInfo(FileInfo file, int level, Object obj)
 		{
+			FileStream FS = null;
 			try
 			{
 				if(file.Extension != ".xml")
 					return;
 		
-				FileStream FS  = new FileStream(file.FullName, FileMode.Open, FileAccess.Read );
+				FS  = new FileStream(file.FullName, FileMode.Open, FileAccess.Read );
 				XmlTextReader xmlReader = new XmlTextReader( FS );
 				xmlReader.XmlResolver = null;
 				Hashtable Vars = new Hashtable();
@@ -164,6 +165,12 @@ namespace COFEE
 				System.Console.WriteLine(ex.Message);//ErrorMessage CheckName
 				Global.CofeeBuffer.Put(ex.Message + Environment.NewLine);
 				Global.SysLog.WriteLine(ex.Message);
+			}
+			finally
+			{
+				// A skipped file is closed too, so it is not left locked.
+				if (FS != null)
+					FS.Close();
 			}
 		}
 		
@@ -260,10 +267,11 @@ namespace COFEE
 	
 		public void ReadHash()
 		{
+			FileStream FS = null;
 			try
 			{
 				CheckSum =  new Hashtable();
-				FileStream FS  = new FileStream( Application.StartupPath + "\\BinCheckSum", FileMode.Open );
+				FS  = new FileStream( Application.StartupPath + "\\BinCheckSum", FileMode.Open );
 				XmlTextReader xmlReader = new XmlTextReader( FS );
 				xmlReader.XmlResolver = null;
 				String nodeName = "";
@@ -301,6 +309,12 @@ namespace COFEE
 				System.Console.WriteLine(ex.Message);//ErrorMessage CheckName
 				Global.SysLog.WriteLine(ex.Message);
 				Global.CofeeBuffer.Put(ex.Message + Environment.NewLine);
+			}
+			finally
+			{
+				// Closed on a failed load too, so a later refresh can delete the file.
+				if (FS != null)
+					FS.Close();
 			}
 		}
 		

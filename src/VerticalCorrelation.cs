@@ -104,8 +104,8 @@ namespace COFEE
 					content = content+"<td>";
 					Hashtable h = (Hashtable)ResultSet[o];
 					// A tick means the command behind this column reported the pid. Two files that
-					// share the same code show the same result.
-					if(h.ContainsKey(hKey[File2Code(f)]))
+					// share the same code show the same result; a file with an unknown code has none.
+					if(hKey.ContainsKey(File2Code(f)) && h.ContainsKey(hKey[File2Code(f)]))
 					{
 						content = content+"<img src=tick.gif></img>";
 					}
