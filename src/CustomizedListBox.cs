@@ -158,9 +158,9 @@ namespace COFEE
 		/// <summary>
 		/// The first loop clamps dst beside the first group label between src and dst, and the jump
 		/// of i ends the scan, so a dragged row never leaves its group. The row then moves by
-		/// adjacent swaps.
+		/// adjacent swaps. Returns the row's new place.
 		/// </summary>
-		private void move(int src, int dst)
+		private int move(int src, int dst)
 		{
 			if (src > dst)
 			{
@@ -202,6 +202,7 @@ namespace COFEE
 					this.Items[i+1] = tmp;
 				}
 			}
+			return dst;
 		}
 
 
@@ -230,7 +231,7 @@ namespace COFEE
 						} 
 						else 
 						{
-							move(LastDownIndex, i1);
+							i1 = move(LastDownIndex, i1);
 						}
 
 						LastDownIndex = i1;
@@ -429,7 +430,8 @@ namespace COFEE
 			int n = 0;
 			// The search starts after the selection, wraps around, and n caps it at one full pass.
 			int i = (this.SelectedIndex + 1) % this.Count();
-			while (((string)this.Get(i,0)).ToCharArray()[0].ToString().ToLower() != e.KeyData.ToString().ToLower())
+			// A row whose first column is still empty never matches.
+			while (((string)this.Get(i,0)) == "" || ((string)this.Get(i,0)).ToCharArray()[0].ToString().ToLower() != e.KeyData.ToString().ToLower())
 			{
 				if (n == this.Count())
 					break;

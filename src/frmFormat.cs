@@ -248,12 +248,13 @@ namespace COFEE
 
 									SysLog.WriteLine("Format Beginning...");
 									formatDrive.Start();
-									formatDrive.WaitForExit();
 								}
 
 								// The format step succeeds only when standard error is empty. Its
-								// exit code is not looked at.
+								// exit code is not looked at. The error is read before the wait, so
+								// that a full pipe cannot stop the utility.
 								string errorLevel = formatDrive.StandardError.ReadToEnd();
+								formatDrive.WaitForExit();
 
 								bool formatComplete = false;
 
@@ -272,6 +273,7 @@ namespace COFEE
 									MessageBox.Show(this, errorLevel);
 									SysLog.WriteLine("Error in Formatting!");
 									SysLog.WriteLine(errorLevel);
+									formatDrive.Close();
 									// Returning here skips the wipe and the second format.
 									return;
 								}
@@ -301,6 +303,7 @@ namespace COFEE
 										txtFormatConsole.AppendText("ERROR DURING WIPE");
 										SysLog.WriteLine("ERROR DURING WIPE");
 										MessageBox.Show(this, "ERROR DURING WIPING\n");
+										wipeDrive.Close();
 										return;
 									}
 
@@ -327,10 +330,10 @@ namespace COFEE
 
 										SysLog.WriteLine("Format Beginning...");
 										formatDriveSecond.Start();
-										formatDriveSecond.WaitForExit();
 									}
 
 									string errorLevelSecond = formatDriveSecond.StandardError.ReadToEnd();
+									formatDriveSecond.WaitForExit();
 
 									if (errorLevelSecond == "")
 									{
@@ -346,6 +349,7 @@ namespace COFEE
 										MessageBox.Show(this, errorLevelSecond);
 										SysLog.WriteLine("Error in Formatting!");
 										SysLog.WriteLine(errorLevelSecond);
+										formatDriveSecond.Close();
 										return;
 									}
 
@@ -368,10 +372,10 @@ namespace COFEE
 
 									SysLog.WriteLine("Format beginning...");
 									formatDrive.Start();
-									formatDrive.WaitForExit();    
 								}
 
 								string errorLevel = formatDrive.StandardError.ReadToEnd();
+								formatDrive.WaitForExit();    
 
 								formatDrive.Close();
 

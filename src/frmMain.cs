@@ -1098,18 +1098,23 @@ namespace COFEE
 						{
 							MessageBox.Show(this, "Interrupted");
 						}
-						// The button is enabled again only on this path. The earlier returns and
-						// the catch leave it disabled.
+						// The button is enabled again on this path and in the catch. The earlier
+						// returns leave it disabled.
 						this.btnToolGenerate.Enabled = true;
 
 					}
 				}
 			}
-			catch
+			catch (Exception ex)
 			{
-				// Any failure in the size query or in generation ends up here with the drive-size
-				// message.
+				// Generation reports its own failures, so a failure of the size query ends up
+				// here: its error is logged, the drive-size message shown and Generate enabled
+				// again, so that the user can try again.
+				Console.WriteLine(ex.Message);
+				Global.SysLog.WriteLine(ex.Message);
+				Global.CofeeBuffer.Put(ex.Message + Environment.NewLine);
 				MessageBox.Show(this, "COFEE was unable to determine the size of the drive.  If this drive was recently connected,\nplease wait until Windows has finished recognizing the drive and try again.");
+				this.btnToolGenerate.Enabled = true;
 			}
 
 		}

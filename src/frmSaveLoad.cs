@@ -224,9 +224,9 @@ namespace COFEE
         {
             if (bSave)
             {
-                // An empty name or the placeholder text is refused, and the dialog stays open
-                // because no DialogResult is set.
-                if (txtSaveAs.Text != "" && txtSaveAs.Text != "[ New Record ]")
+                // An empty name, the placeholder row or the prompt text is refused, and the dialog
+                // stays open because no DialogResult is set.
+                if (txtSaveAs.Text != "" && txtSaveAs.Text != "[ New Record ]" && txtSaveAs.Text != "Enter Name Here")
                 {
 	                int iVersion = 0;
                     DialogResult drRes = DialogResult.OK;
@@ -287,7 +287,8 @@ namespace COFEE
 
         private void btnDelete_Click(object sender, System.EventArgs e)
         {
-            if (lbSequence.SelectedIndex>=0)
+            // The placeholder row of save mode is no saved sequence, so it is kept.
+            if (lbSequence.SelectedIndex>=0 && (string)lbSequence.Get(0) != "[ New Record ]")
             {
        	        // The row is only removed after File.Delete returns without throwing.
        	        File.Delete(Application.StartupPath + "\\save\\" + (string)lbSequence.Get(0) + ".cfs");

@@ -628,7 +628,7 @@ namespace COFEE
 								target = Application.StartupPath + "\\bin\\" + filename;
 								// Skips the copy when the tool already sits at the target, so a
 								// file is never copied onto itself.
-								if (Path.GetFullPath(txtToolNameXP.Text) != Path.GetFullPath(target))
+								if (Path.GetFullPath(txtToolNameXP.Text).ToLower() != Path.GetFullPath(target).ToLower())
 									File.Copy(txtToolNameXP.Text, target, true);
 							}
 							else
@@ -637,8 +637,8 @@ namespace COFEE
 								if (cbToolNameXP.Checked)
 								{
 									// Per-OS copies go into the OS folders, e.g. bin\WinXP\foo.exe. An
-									// unchecked OS gets unsupport.exe under the name it would have
-									// used.
+									// unchecked OS, or one with no tool picked, gets unsupport.exe
+									// under the name it would have used.
 									target = Application.StartupPath + "\\bin\\WinXP\\" + filename;
 									if (Path.GetFullPath(txtToolNameXP.Text).ToLower() != Path.GetFullPath(target).ToLower())
 										File.Copy(txtToolNameXP.Text, target, true);
@@ -647,7 +647,7 @@ namespace COFEE
 									File.Copy(Application.StartupPath + "\\bin\\unsupport.exe",
 										Application.StartupPath + "\\bin\\WinXP\\" + filename, true);
 								// if W2K
-								if (cbToolName2000.Checked)
+								if (cbToolName2000.Checked && txtToolName2000.Text != "")
 								{
 									target = Application.StartupPath + "\\bin\\Win2k\\" + filename;
 									if (Path.GetFullPath(txtToolName2000.Text).ToLower() != Path.GetFullPath(target).ToLower())
@@ -657,7 +657,7 @@ namespace COFEE
 									File.Copy(Application.StartupPath + "\\bin\\unsupport.exe",
 										Application.StartupPath + "\\bin\\Win2k\\" + filename, true);
 								// if W2K3
-								if (cbToolName2003.Checked)
+								if (cbToolName2003.Checked && txtToolName2003.Text != "")
 								{
 									target = Application.StartupPath +"\\bin\\Win2k03\\" + filename;
 									if (Path.GetFullPath(txtToolName2003.Text).ToLower() != Path.GetFullPath(target).ToLower())
@@ -780,7 +780,9 @@ namespace COFEE
 
 		private void txtArguments_MouseEnter(object sender, System.EventArgs e)
 		{
-			// The tooltip shows only while the mouse is over the arguments box.
+			// The tooltip shows only while the mouse is over the arguments box, with the arguments
+			// typed so far.
+			ttArguments.SetToolTip(txtArguments, txtArguments.Text);
 			ttArguments.Active = true;
 		}
 

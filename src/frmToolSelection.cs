@@ -434,6 +434,7 @@ public class frmToolSelection : System.Windows.Forms.Form {
       this.lbRun.Set(run_row,j,this.lbRun.Get(j));
     }
     this.lbRun.SelectedIndex=run_row;
+    this.txtNoOfSelectedCmd.Text=this.lbRun.Items.Count.ToString();
   }
 
   public override void Refresh() {

@@ -57,8 +57,9 @@ namespace COFEE.Tests
 			formatDrive.StartInfo.FileName = AppFixture.Root + "\\resource\\COFEEFormat.exe";
 			formatDrive.StartInfo.Arguments = "g:";
 			formatDrive.Start();
+			string errorLevel = formatDrive.StandardError.ReadToEnd();
 			formatDrive.WaitForExit();
-			Assert.NotEqual("", formatDrive.StandardError.ReadToEnd());
+			Assert.NotEqual("", errorLevel);
 		}
 	}
 }

@@ -130,11 +130,22 @@ namespace COFEE.Tests
 				Assert.True(generate.Enabled);
 				drives.SelectedItem = "c:";
 				Assert.False(generate.Enabled);
+
+				// A drive gone before the click: its error is logged and Generate can be clicked again.
+				drives.SelectedItem = "e:";
+				Directory.Delete(Path.Combine(AppFixture.Drives, "E:"), true);
+				string log = Path.Combine(AppFixture.Root, "log", "system.log");
+				long logged = new FileInfo(log).Length;
+				ArrayList messages = UI.Answer(delegate { UI.Click(main, "btnToolGenerate"); }, null);
+				Assert.Contains("unable to determine the size", (string)messages[0]);
+				Assert.Contains("Not found", File.ReadAllText(log).Substring((int)logged));
+				Assert.True(generate.Enabled);
 			}
 			finally
 			{
 				main.Close();
 				Directory.Delete(Path.Combine(AppFixture.Drives, "C:"));
+				Directory.CreateDirectory(Path.Combine(AppFixture.Drives, "E:"));
 			}
 		}
 	}

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -55,6 +56,19 @@ namespace COFEE.Tests
 					return i;
 			}
 			return -1;
+		}
+
+		/// <summary>
+		/// Hands the list a mouse or key event, as the window system does: On(list, "OnMouseMove", args).
+		/// </summary>
+		private void On(Control list, string handler, EventArgs e)
+		{
+			typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { e });
+		}
+
+		private MouseEventArgs AtRow(CustomizedListBox list, int row)
+		{
+			return new MouseEventArgs(MouseButtons.Left, 1, 5, row * list.ItemHeight + list.ItemHeight / 2, 0);
 		}
 
 		private void Include(frmToolSelection selection, string tool)
@@ -139,6 +153,17 @@ namespace COFEE.Tests
 			File.WriteAllText(Path.Combine(AppFixture.Root, "save", "os.cfs"), key + "\n");
 			ToolManager.instance().LoadSequence("os");
 			Assert.Equal(new object[] { key }, ToolManager.instance().RunningSequence.ToArray());
+
+			// An OS left checked with no tool picked gets the placeholder as well.
+			string xpOnly = External("xponly.exe", "xp only");
+			Assert.Empty(Add(selection, delegate(frmToolProperty f)
+			{
+				((CheckBox)UI.Get(f, "cbOS")).Checked = false;
+				((TextBox)UI.Get(f, "txtToolNameXP")).Text = xpOnly;
+			}));
+			Assert.Equal("xp only", File.ReadAllText(Bin(Path.Combine("WinXP", "xponly.exe"))));
+			Assert.Equal(File.ReadAllText(Bin("unsupport.exe")), File.ReadAllText(Bin(Path.Combine("Win2k", "xponly.exe"))));
+			Assert.Equal(File.ReadAllText(Bin("unsupport.exe")), File.ReadAllText(Bin(Path.Combine("Win2k03", "xponly.exe"))));
 			selection.Close();
 		}
 
@@ -172,6 +197,13 @@ namespace COFEE.Tests
 			Assert.Equal(5, whole.Count());
 			Assert.True(whole.IsGroupLabel(0));
 			Assert.Equal(3, Row(whole, "b.exe") + 2);
+			// A row dragged onto another group stays in its own, and so do the rows it passes.
+			int a0 = Row(whole, "a.exe"), c0 = Row(whole, "c.exe");
+			On(whole, "OnMouseDown", AtRow(whole, 1));
+			On(whole, "OnMouseMove", AtRow(whole, Math.Min(a0, c0)));
+			On(whole, "OnMouseMove", AtRow(whole, Math.Max(a0, c0)));
+			On(whole, "OnMouseUp", AtRow(whole, Math.Max(a0, c0)));
+			Assert.Equal(new int[] { 1, a0, c0 }, new int[] { Row(whole, "b.exe"), Row(whole, "a.exe"), Row(whole, "c.exe") });
 			// By family, a tool stands under the family Add Tool stored.
 			((ContextMenu)UI.Get(selection, "muWhole")).MenuItems[5].PerformClick();
 			Assert.Equal("opt_tool", (string)whole.Get(Row(whole, "c.exe") - 1, 0));
@@ -184,10 +216,14 @@ namespace COFEE.Tests
 			});
 			Assert.Equal(c + "\n" + a + "\n", File.ReadAllText(Path.Combine(AppFixture.Root, "save", "mine.cfs")).Replace("\r", ""));
 			ToolManager.instance().RunningSequence.Clear();
+			// A save without a name is listed as an empty row, which the key search passes over.
+			File.WriteAllText(Path.Combine(AppFixture.Root, "save", ".cfs"), "");
 			UI.Answer(delegate { UI.Click(selection, "btnLoad"); }, delegate(Form f)
 			{
 				CustomizedListBox saved = (CustomizedListBox)UI.Get(f, "lbSequence");
 				saved.SelectedIndex = Row(saved, "mine");
+				On(saved, "OnKeyDown", new KeyEventArgs(Keys.M));
+				Assert.Equal(Row(saved, "mine"), saved.SelectedIndex);
 				UI.Click(f, "btnAccept");
 			});
 			UI.Click(selection, "btnOK");

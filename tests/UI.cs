@@ -22,11 +22,13 @@ namespace COFEE.Tests
 
 		/// <summary>
 		/// Runs the action while each dialog it opens is answered: a message box is closed and its
-		/// text returned in the list, any other form is handed to answer.
+		/// text returned in the list, any other form is handed to answer. What answer throws closes
+		/// its dialog and is thrown again once the action returns.
 		/// </summary>
 		public static ArrayList Answer(Action action, Action<Form> answer)
 		{
 			ArrayList messages = new ArrayList();
+			Exception failure = null;
 			Timer timer = new Timer();
 			timer.Interval = 100;
 			timer.Tick += delegate
@@ -48,8 +50,16 @@ namespace COFEE.Tests
 						Form dialog = f;
 						f.BeginInvoke(new MethodInvoker(delegate
 						{
-							if (!dialog.IsDisposed && dialog.Visible)
-								answer(dialog);
+							try
+							{
+								if (!dialog.IsDisposed && dialog.Visible)
+									answer(dialog);
+							}
+							catch (Exception e)
+							{
+								failure = e;
+								dialog.Close();
+							}
 						}));
 					}
 				}
@@ -63,6 +73,8 @@ namespace COFEE.Tests
 			{
 				timer.Stop();
 			}
+			if (failure != null)
+				throw failure;
 			return messages;
 		}
 	}
