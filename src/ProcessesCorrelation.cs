@@ -33,8 +33,8 @@ namespace COFEE
 			ReadFile rf = new ReadFile(fn);
 			bool ver = false;
 			Regex re_ver = new Regex(@"PsList (\d\.\d\d) - Process Information Lister");
-			Regex re_127 = new Regex(@"^(\S+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+:\d{2}:\d{2}\.\d{3})\s+(\d+:\d{2}:\d{2}\.\d{3})$");
-			Regex re_128 = new Regex(@"^(\S+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+:\d{2}:\d{2}\.\d{3})\s+(\d+:\d{2}:\d{2}\.\d{3})\s+(\d+:\d{2}:\d{2}\.\d{3})$");
+			Regex re_126 = new Regex(@"^(\S+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+:\d{2}:\d{2}\.\d{3})\s+(\d+:\d{2}:\d{2}\.\d{3})$");
+			Regex re_122 = new Regex(@"^(\S+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+)\s+(\d+:\d{2}:\d{2}\.\d{3})\s+(\d+:\d{2}:\d{2}\.\d{3})\s+(\d+:\d{2}:\d{2}\.\d{3})$");
 			Regex re_x = null;
 			while(rf.Peek()>=0)
 			{
@@ -46,12 +46,12 @@ namespace COFEE
 					{
 						if(m.Groups[1].Value=="1.22")
 						{
-							re_x = re_128;
+							re_x = re_122;
 							ver = true;
 						}
 						else if(m.Groups[1].Value=="1.26" || m.Groups[1].Value=="1.28")
 						{
-							re_x = re_127;
+							re_x = re_126;
 							ver = true;
 						}
 					}
