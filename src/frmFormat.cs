@@ -179,7 +179,7 @@ namespace COFEE
 		private void btnFormat_Click(object sender, System.EventArgs e)
 		{
 			string deviceSize = "";
-			double rawSize, convertToMB, byteSize;
+			double rawSize, convertToMB, roundedSize;
 			bool driveSpaceAvailable = false;
 
 			try
@@ -200,27 +200,27 @@ namespace COFEE
 				// Bytes to MiB by dividing by 2^20, then rounding to two places; for example,
 				// 2,147,483,648 bytes gives 2048.00 MiB.
 				convertToMB = (rawSize / 1048576);
-				byteSize = System.Math.Round(convertToMB, 2);
+				roundedSize = System.Math.Round(convertToMB, 2);
 				driveSpaceAvailable = true;
 
 				// Below 800 MiB the user is only told; nothing is formatted or wiped.
-				if (byteSize < 800)
+				if (roundedSize < 800)
 				{
 					MessageBox.Show(this, "The selected drive is only "
-						+ byteSize.ToString()
+						+ roundedSize.ToString()
 						+ "MiB in size, and is smaller than the required 1GiB to Format.\n"
 						+ "It is also recommended that a drive of at least 2GiB be used with COFEE.");
 				}
-				if (byteSize >= 800)
+				if (roundedSize >= 800)
 				{
 					if (driveSpaceAvailable)
 					{
 						// From 800 up to 1800 MiB the user is warned, but formatting still goes
 						// ahead.
-						if(byteSize < 1800)
+						if(roundedSize < 1800)
 						{
 							MessageBox.Show(this, "The selected drive is "
-								+ byteSize.ToString()
+								+ roundedSize.ToString()
 								+ "MiB in size.  COFEE will allow you to continue, however the "
 								+ "recommended size for the drive is 2GiB or greater!");
 						}

@@ -25,14 +25,14 @@ namespace COFEE
         /// </summary>
         private int[] ColumnWidth = new int[]{200,80};
 
-        public frmSaveLoad(string message, string captain, bool save)
+        public frmSaveLoad(string message, string caption, bool save)
         {
             //
             // Required for Windows Form Designer support
             //
             InitializeComponent();
 
-            this.Text = captain;
+            this.Text = caption;
             lblMessage.Text = message;
             this.bSave = save;
             lbSequence.bToolTips = false;
