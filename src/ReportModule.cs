@@ -140,9 +140,9 @@ namespace COFEE
                             string strfile = (string)objpath;
                             // remove the path item
                             string strfile2 = strfile.Replace(dir.FullName, dir.Name);
-                            string strioall = Path.GetExtension(strfile);
+                            string strExtension = Path.GetExtension(strfile);
 
-                            if (Regex.IsMatch(strioall, "jpg", RegexOptions.IgnoreCase))
+                            if (Regex.IsMatch(strExtension, "jpg", RegexOptions.IgnoreCase))
                             {
                                 // copy jpg file into output folder 
                                 string path_out = OutputFolder + "\\images\\" + strfile2.Replace(Path.DirectorySeparatorChar, '_');
@@ -302,7 +302,7 @@ namespace COFEE
 			{
 				if (level <= 1)
 				{
-					string erun = (string)obj;
+					string strpath = (string)obj;
 					if (file.Name.IndexOf(".") >= 0 && Regex.IsMatch(this.OutputFormat, "xml", RegexOptions.IgnoreCase))
 					{
 						string strExtension = file.Extension;
@@ -312,11 +312,11 @@ namespace COFEE
 							// copy raw file into output folder
 							if (Regex.IsMatch(strExtension, "pfx", RegexOptions.IgnoreCase))
 							{
-								File.Copy(file.FullName, erun + "\\..\\raw\\" + file.Name, true);
+								File.Copy(file.FullName, strpath + "\\..\\raw\\" + file.Name, true);
 							}
 							else if (Regex.IsMatch(file.Name, @".*_windump\.txt", RegexOptions.IgnoreCase))
 							{
-								File.Copy(file.FullName, erun + "\\..\\raw\\" + file.Name, true);
+								File.Copy(file.FullName, strpath + "\\..\\raw\\" + file.Name, true);
 							}
 							else
 							{
@@ -329,8 +329,8 @@ namespace COFEE
 								corr.add(file.FullName);
 
 								++nCurrentCount;
-								Global.CofeeBuffer.Put("[" + nCurrentCount + "/" + nTotalCount + "]" + erun + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + "." + OutputFormat.ToLower() + "\r\n");
-								writer = new XmlTextWriter(erun + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + ".xml", Encoding.UTF8);
+								Global.CofeeBuffer.Put("[" + nCurrentCount + "/" + nTotalCount + "]" + strpath + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + "." + OutputFormat.ToLower() + "\r\n");
+								writer = new XmlTextWriter(strpath + "\\" + file.Name.Substring(0, file.Name.LastIndexOf(".")) + ".xml", Encoding.UTF8);
 								writer.WriteStartDocument();
 								writer.WriteProcessingInstruction("xml-stylesheet", "href='style.xsl' type='text/xsl'");
 								writer.WriteStartElement("Raw");
@@ -402,7 +402,7 @@ namespace COFEE
 										writer.WriteElementString("name", file.Name.Replace("\\", "_"));
 										writer.WriteElementString("location", @"..\raw\" + file.Name);
 										writer.WriteEndElement();
-										File.Copy(file.FullName, erun + "\\..\\raw\\" + file.Name, true);
+										File.Copy(file.FullName, strpath + "\\..\\raw\\" + file.Name, true);
 									}
 									if (Regex.IsMatch(strContent, "^[ \t\n]*$"))
 									{
@@ -437,7 +437,7 @@ namespace COFEE
 								else if (Regex.IsMatch(strExtension, "jpg", RegexOptions.IgnoreCase))
 								{
 									writer.WriteElementString("image", @"..\images\" + file.Name);
-									File.Copy(file.FullName, erun + "\\..\\images\\" + file.Name, true);
+									File.Copy(file.FullName, strpath + "\\..\\images\\" + file.Name, true);
 								}
 								else
 								{
@@ -445,7 +445,7 @@ namespace COFEE
 									writer.WriteElementString("name", file.Name.Replace("\\", "_"));
 									writer.WriteElementString("location", @"..\raw\" + file.Name);
 									writer.WriteEndElement();
-									File.Copy(file.FullName, erun + "\\..\\raw\\" + file.Name, true);
+									File.Copy(file.FullName, strpath + "\\..\\raw\\" + file.Name, true);
 									Regex regex1 = new Regex("cer", RegexOptions.IgnoreCase);
 									Match match1 = regex1.Match(strExtension);
 									if (match1.Success)

@@ -16,8 +16,8 @@ namespace COFEE
 		private System.Windows.Forms.Button btnFormat;
 		private System.Windows.Forms.RichTextBox txtFormatConsole;
 		private MainMenu mainMenu2;
-		private MenuItem menuItem1;
-		private MenuItem menuItem2;
+		private MenuItem muFile;
+		private MenuItem muClose;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -67,8 +67,8 @@ namespace COFEE
 			this.btnFormat = new System.Windows.Forms.Button();
 			this.txtFormatConsole = new System.Windows.Forms.RichTextBox();
 			this.mainMenu2 = new System.Windows.Forms.MainMenu();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.muFile = new System.Windows.Forms.MenuItem();
+			this.muClose = new System.Windows.Forms.MenuItem();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
@@ -125,20 +125,20 @@ namespace COFEE
 			// mainMenu2
 			// 
 			this.mainMenu2.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuItem1});
+																					  this.muFile});
 			// 
-			// menuItem1
+			// muFile
 			// 
-			this.menuItem1.Index = 0;
-			this.menuItem1.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					  this.menuItem2});
-			this.menuItem1.Text = "&File";
+			this.muFile.Index = 0;
+			this.muFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					  this.muClose});
+			this.muFile.Text = "&File";
 			// 
-			// menuItem2
+			// muClose
 			// 
-			this.menuItem2.Index = 0;
-			this.menuItem2.Text = "&Close";
-			this.menuItem2.Click += new System.EventHandler(this.menuItem2_Click_1);
+			this.muClose.Index = 0;
+			this.muClose.Text = "&Close";
+			this.muClose.Click += new System.EventHandler(this.muClose_Click);
 			// 
 			// frmFormat
 			// 
@@ -415,7 +415,7 @@ namespace COFEE
 			}
         }
 
-        private void menuItem2_Click_1(object sender, System.EventArgs e)
+        private void muClose_Click(object sender, System.EventArgs e)
         {
             this.Hide();
             this.Close();

@@ -82,8 +82,8 @@ namespace COFEE
 
 		private bool bStarted = false;
 		private DiskCollection DiskColl = null;
-		private System.Windows.Forms.MenuItem menuItem1;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem muFormatDevice;
+		private System.Windows.Forms.MenuItem muFileSeperator;
 		
 		
 		
@@ -263,8 +263,8 @@ namespace COFEE
 			this.lblExaminerAtScene = new System.Windows.Forms.Label();
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
 			this.muFile = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.muFormatDevice = new System.Windows.Forms.MenuItem();
+			this.muFileSeperator = new System.Windows.Forms.MenuItem();
 			this.muExit = new System.Windows.Forms.MenuItem();
 			this.muHelp = new System.Windows.Forms.MenuItem();
 			this.muUserGuide = new System.Windows.Forms.MenuItem();
@@ -770,21 +770,21 @@ namespace COFEE
 			// 
 			this.muFile.Index = 0;
 			this.muFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-					this.menuItem1,
-					this.menuItem2,
+					this.muFormatDevice,
+					this.muFileSeperator,
 					this.muExit});
 			this.muFile.Text = "&File";
 			// 
-			// menuItem1
+			// muFormatDevice
 			// 
-			this.menuItem1.Index = 0;
-			this.menuItem1.Text = "Format &Device";
-			this.menuItem1.Click += new System.EventHandler(this.menuItem1_Click);
+			this.muFormatDevice.Index = 0;
+			this.muFormatDevice.Text = "Format &Device";
+			this.muFormatDevice.Click += new System.EventHandler(this.muFormatDevice_Click);
 			// 
-			// menuItem2
+			// muFileSeperator
 			// 
-			this.menuItem2.Index = 1;
-			this.menuItem2.Text = "-";
+			this.muFileSeperator.Index = 1;
+			this.muFileSeperator.Text = "-";
 			// 
 			// muExit
 			// 
@@ -1342,7 +1342,7 @@ namespace COFEE
 			}
 		}
 
-		private void menuItem1_Click(object sender, System.EventArgs e)
+		private void muFormatDevice_Click(object sender, System.EventArgs e)
 		{
 			frmFormat frmFormat1= new frmFormat();
 			frmFormat1.Show();
