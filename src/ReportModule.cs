@@ -135,9 +135,8 @@ namespace COFEE
 
                     if (paths.Count > 0)
                     {
-                        foreach (object objpath in paths)
+                        foreach (string strfile in paths)
                         {
-                            string strfile = (string)objpath;
                             // remove the path item
                             string strfile2 = strfile.Replace(dir.FullName, dir.Name);
                             string strExtension = Path.GetExtension(strfile);
@@ -518,9 +517,8 @@ namespace COFEE
 										writer.WriteElementString("END_TIME", (string)EndTime[md5Str]);
 									}
 
-									string strNewPath = file.FullName;
 									// modify absolute path to relative path;
-									string path1 = strNewPath.Replace(RawInputFolder + Path.DirectorySeparatorChar, "");
+									string path1 = file.FullName.Replace(RawInputFolder + Path.DirectorySeparatorChar, "");
 									path1 = path1.ToLower();
 
                                     if (path1 == "version.txt")
@@ -888,7 +886,7 @@ namespace COFEE
 						{
 							if (m.Groups[2].ToString() == "Start")
 							{
-								string md5Str = new COFEE.MD5().CalcStr("|" + m.Groups[3].ToString() + "|");
+								string md5Str = new MD5().CalcStr("|" + m.Groups[3].ToString() + "|");
 
 								if (StartTime.ContainsKey(md5Str))
 								{
@@ -910,7 +908,7 @@ namespace COFEE
 							}
 							else if (m.Groups[2].ToString() == "End")
 							{
-								string md5Str = new COFEE.MD5().CalcStr("|" + m.Groups[3].ToString() + "|");
+								string md5Str = new MD5().CalcStr("|" + m.Groups[3].ToString() + "|");
 
 								if (EndTime.ContainsKey(md5Str))
 								{
@@ -1071,9 +1069,8 @@ namespace COFEE
 					menu.WriteLine("     aux2 = insFld(aux1, gFld('Correlation', 'main.xml'))");
 					if (corr.CorrList.Count > 0)
 					{
-						foreach (object data in corr.CorrList)
+						foreach (string corrName in corr.CorrList)
 						{
-							string corrName = (string)data;
 							menu.WriteLine("       insDoc(aux2, gLnk('R', '<font color = blue>" + corrName + "</font>', '" + corrName + ".xml'))");
 						}
 					}
@@ -1081,9 +1078,8 @@ namespace COFEE
 				// end menu.js code
 
 				// delete the placeholder files of missing items
-				foreach (object objpath in MissingPaths)
+				foreach (string newpath in MissingPaths)
 				{
-					string newpath = (string)objpath;
 					File.Delete(newpath);
 				}
 

@@ -20,10 +20,10 @@ namespace COFEE
 			hKey.Add("cda2a22b9b7a58b7e112d9b773d62688","ScList");
 			hKey.Add("fdc242a41f70b999f2112635f3089adc","ScQuery");
 
-			hParser.Add("DumpSec", new COFEE.VerticalCorrelation.Parser(ParseDumpSec));
-			hParser.Add("PsService", new COFEE.VerticalCorrelation.Parser(ParsePsService));
-			hParser.Add("ScList", new COFEE.VerticalCorrelation.Parser(ParseScList));
-			hParser.Add("ScQuery", new COFEE.VerticalCorrelation.Parser(ParseScQuery));
+			hParser.Add("DumpSec", new Parser(ParseDumpSec));
+			hParser.Add("PsService", new Parser(ParsePsService));
+			hParser.Add("ScList", new Parser(ParseScList));
+			hParser.Add("ScQuery", new Parser(ParseScQuery));
 
 			Description = "Correlate Different Commands among Services";
 			// One command per parser. The dumpsec report is saved as tab-separated text, which is

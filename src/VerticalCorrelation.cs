@@ -127,8 +127,7 @@ namespace COFEE
 				foreach(object c in Command)
 				{
 					w.WriteStartElement("commands");
-					string command = (string)c;
-					w.WriteElementString("command", command);
+					w.WriteElementString("command", (string)c);
 					w.WriteEndElement();
 				}
 			}			

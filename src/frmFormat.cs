@@ -185,7 +185,7 @@ namespace COFEE
 			try
 			{
 				//Parse the Selected Item to return what corresponds to the physical Drive Letter
-				String[] parsedFormatDrive = dlFormatDrive.Drive.ToString().Split(new char[]{' '});
+				String[] parsedFormatDrive = dlFormatDrive.Drive.Split(new char[]{' '});
 				
 				//Query the drive size from WMI
 				ManagementObject disk = new ManagementObject("win32_logicaldisk.deviceid=\"" + parsedFormatDrive[0] + "\"");

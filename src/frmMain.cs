@@ -969,16 +969,13 @@ namespace COFEE
 				}
 
 				// Iterate through the disks in the collection.   
-				int i = 0; 
 				foreach (DiskCollection.LogicalDriveInfo disk in DiskColl) 
 				{ 
 					// Find out which drive was selected 
-					if (disk.Name.ToString().Substring(0,1).ToLower() == drive.Substring(0,1).ToLower()) 
+					if (disk.Name.Substring(0,1).ToLower() == drive.Substring(0,1).ToLower()) 
 					{ 
 						return disk.Volumeserialnumber.ToString("x");
 					} 
-					i++;
-
 				} 
 
 			} 

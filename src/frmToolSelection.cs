@@ -430,7 +430,7 @@ public class frmToolSelection : System.Windows.Forms.Form {
 
   private void DuplicateApp(Object sender, System.EventArgs e ) {
     int run_row=this.lbRun.NewRow();
-    for(int j=0;j<3;j++) {
+    for(int j=0;j<this.lbRun.ColumnCount;j++) {
       this.lbRun.Set(run_row,j,this.lbRun.Get(j));
     }
     this.lbRun.SelectedIndex=run_row;
