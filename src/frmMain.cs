@@ -96,7 +96,7 @@ namespace COFEE
 			System.IO.FileInfo[] filearr = mydir.GetFiles();
 			System.IO.FileInfo myFile;
 			string testext, justname;
-			bool bSafe = false;
+			bool bOtherFiles = false;
 
 
 			for (int i = 0; i <= (filearr.Length - 1); i++)
@@ -114,10 +114,10 @@ namespace COFEE
 				// Any file without the cfs ending sets the warning flag but is still skipped.
 				if (testext != "cfs")
 				{
-					bSafe = true;
+					bOtherFiles = true;
 				}
 			}
-			if (bSafe)
+			if (bOtherFiles)
 			{
 				System.Windows.Forms.MessageBox.Show("There were files in the profile directory (SAVE) which do not appear to be proper COFEE profiles.\nThese files were not added."); 
 			}
@@ -1030,7 +1030,7 @@ namespace COFEE
 			
 			string total = "";
 			double iTotal, iMegTotal, iRoundedTotal;
-			bool bAllowedToFormat = false;
+			bool bAllowedToGenerate = false;
 			try
 			{
 
@@ -1045,16 +1045,16 @@ namespace COFEE
 				// below 1800.
 				iMegTotal = iTotal / (1024 * 1024);
 				iRoundedTotal = Math.Round(iMegTotal,2);
-				bAllowedToFormat = true;
+				bAllowedToGenerate = true;
 				if (iRoundedTotal < 800)
 				{
 					MessageBox.Show(this, "The selected drive is only " + iRoundedTotal.ToString() + "MiB in size, and is too small to use with COFEE."); 
-					bAllowedToFormat = false;
+					bAllowedToGenerate = false;
 				}
 				if (iRoundedTotal>= 800 )
 				{
 					
-					if (bAllowedToFormat)
+					if (bAllowedToGenerate)
 					{
 						if (iRoundedTotal < 1800)
 						{
